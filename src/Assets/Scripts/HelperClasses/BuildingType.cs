@@ -1,0 +1,7 @@
+namespace HelperClasses
+{
+	public enum BuildingType
+	{
+		GROWTH, BATTERY, HIVE, SPIRE, TERRAFORMER
+	}
+}

@@ -1,0 +1,7 @@
+namespace HelperClasses
+{
+	public enum Faction
+	{
+		VIRALI, AMARIL, KALDOR
+	}
+}

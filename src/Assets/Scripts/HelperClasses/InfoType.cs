@@ -1,0 +1,7 @@
+namespace HelperClasses
+{
+	public enum InfoType
+	{
+		STAR, BUILDMENU, RESMENU, MILMENU, FLEETMENU, FIGHTMENU
+	}
+}

@@ -1,0 +1,7 @@
+namespace HelperClasses
+{
+	public enum PlanetClass
+	{
+		BARREN, DESERT, TERRESTRIAL, AQUATIC, JUNGLE
+	}
+}
