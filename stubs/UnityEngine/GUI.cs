@@ -159,7 +159,7 @@ namespace UnityEngine
             Vector3 mouse = new Vector3(Input.mousePosition.x, Screen.height - Input.mousePosition.y, 0);
             if (!string.IsNullOrEmpty(tip) && shown.Contains(mouse))
                 tooltip = tip;
-            if (!click.HasValue || !enabled || !shown.Contains(click.Value))
+            if (!click.HasValue || !enabled || !shown.Contains(click.Value) || kind == "Label" || kind == "Box")
                 return false;
             if (kind == "TextField")
                 focus = id;
