@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Drives one game instance in this process, as a player would, without waiting on the clock.
+public class Play : IDisposable
+{
+    public readonly StringWriter log = new StringWriter();
+    public Game game;
+
+    public Play(string prefsFile = null)
+    {
+        PlayerPrefs.path = prefsFile ?? Path.GetTempFileName();
+        Console.SetOut(log);
+        game = new Game(log);
+        Do("wait 0.2");
+    }
+
+    public void Dispose()
+    {
+        Network.Disconnect();
+    }
+
+    public void Do(string command)
+    {
+        game.Do(command);
+    }
+
+    public GUIControl Control(string text, string kind = null)
+    {
+        return GUI.lastPass.FirstOrDefault(c => c.text == text && (kind == null || c.kind == kind));
+    }
+
+    public void Click(string text, string kind = null, float across = 0.5f)
+    {
+        GUIControl c = Control(text, kind);
+        Assert.True(c != null, "no control \"" + text + "\" on screen");
+        Do("click " + (c.rect.x + c.rect.width * across) + " " + (c.rect.y + c.rect.height / 2));
+    }
+
+    public T Find<T>() where T : Component
+    {
+        return Scene.objects.Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
+    }
+
+    public void Host()
+    {
+        Click("Host");
+        Do("wait 0.5");
+    }
+
+    public void Begin()
+    {
+        Host();
+        Click("BEGIN");
+        Do("wait 3");
+    }
+}
