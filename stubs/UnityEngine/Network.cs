@@ -404,7 +404,8 @@ namespace UnityEngine
                 NetworkViewID id = new NetworkViewID(r.ReadInt32(), r.ReadInt32());
                 GameObject go = (GameObject)Object.Instantiate(prefab, (Vector3)ReadValue(r), (Quaternion)ReadValue(r));
                 go.networkView.viewID = id;
-                Relay(data, from);
+                if (isServer)
+                    Relay(data, from);
             }
             else if (kind == Rpc)
             {
@@ -429,7 +430,8 @@ namespace UnityEngine
                     stream.values.Add(r.ReadSingle());
                 if (view != null && view.observed is MonoBehaviour b)
                     Scene.Call(b, "OnSerializeNetworkView", stream, new NetworkMessageInfo());
-                Relay(data, from);
+                if (isServer)
+                    Relay(data, from);
             }
         }
 

@@ -894,7 +894,7 @@ public void ForceHomeworld()
     classification = PlanetClass.JUNGLE;
     numOfSpires = 2;
     numOfHives = 1;
-    owner.ForceSelectStar(index);
+    if (owner.networkView.isMine) { owner.ForceSelectStar(index); }
 }
 
 public void Abandon()
