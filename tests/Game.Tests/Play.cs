@@ -60,3 +60,19 @@ public class Play : IDisposable
         Do("wait 3");
     }
 }
+
+public static class Sights
+{
+    public static GameEngine Engine => Scene.objects.Select(o => o.GetComponent<GameEngine>()).First(e => e != null);
+
+    public static StarScript Star(int index) => Engine.stars.GetStarAtIndex(index);
+
+    public static int Count(string objectName) => Scene.objects.Count(o => o.name == objectName);
+
+    // Where a player would click to hit this star now.
+    public static string At(StarScript star)
+    {
+        Vector3 p = Camera.main.WorldToScreenPoint(star.transform.position);
+        return p.x + " " + (Screen.height - p.y);
+    }
+}
