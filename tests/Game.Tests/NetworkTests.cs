@@ -52,6 +52,7 @@ public class NetworkTests
         Assert.Contains("Captured " + hostStars[0], LastScreen(host));
         Assert.Contains("Captured " + hostStars[1], LastScreen(client));
         Assert.DoesNotContain("Captured " + hostStars[0], LastScreen(client));
+        Assert.Matches(": 0 \\([1-9]\\d* / 4500\\)", LastScreen(client));
     }
 
     [Fact]

@@ -30,16 +30,33 @@ public class Play : IDisposable
         game.Do(command);
     }
 
+    // Lets the game run, a tenth of a second at a time, until the condition holds; false if it never does.
+    public bool Until(Func<bool> condition, float seconds = 60f)
+    {
+        for (float t = 0; t < seconds && !condition(); t += 0.1f)
+            Do("wait 0.1");
+        return condition();
+    }
+
     public GUIControl Control(string text, string kind = null)
     {
         return GUI.lastPass.FirstOrDefault(c => c.text == text && (kind == null || c.kind == kind));
     }
 
-    public void Click(string text, string kind = null, float across = 0.5f)
+    public GUIControl Tip(string tooltip)
     {
-        GUIControl c = Control(text, kind);
-        Assert.True(c != null, "no control \"" + text + "\" on screen");
-        Do("click " + (c.rect.x + c.rect.width * across) + " " + (c.rect.y + c.rect.height / 2));
+        return GUI.lastPass.FirstOrDefault(c => c.tooltip == tooltip);
+    }
+
+    public void Click(string text, string kind = null)
+    {
+        Click(Control(text, kind), text);
+    }
+
+    public void Click(GUIControl c, string what)
+    {
+        Assert.True(c != null, "no control \"" + what + "\" on screen");
+        Do("click " + (c.rect.x + c.rect.width / 2) + " " + (c.rect.y + c.rect.height / 2));
     }
 
     public T Find<T>() where T : Component
