@@ -120,6 +120,7 @@ namespace HelperClasses
 			{
 				engine.lineControl.RemoveLine(projectedPathLines[i]);
 			}
+			drawingProjected = false;
 			if (turnOn && !drawingProjected && pathTarget != null)
 			{
 				projectedItinerary = engine.stars.TraceRoute(pathTarget.GetComponent<StarScript>().GetIndex(), atStar.GetComponent<StarScript>().GetIndex(), 6);
@@ -182,9 +183,8 @@ namespace HelperClasses
 		{
 			if (prevStar == null)
 				return;
-			Transform[] withdrawalPath = new Transform[2];
-			withdrawalPath[0] = atStar;
-			withdrawalPath[1] = prevStar;
+			Transform[] withdrawalPath = new Transform[1];
+			withdrawalPath[0] = prevStar;
 			SetOrders(new FleetItinerary(withdrawalPath));
 		}
 		public void CycleUpdate()
