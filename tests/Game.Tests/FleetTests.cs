@@ -155,14 +155,19 @@ public class FleetTests
     }
 
     [Fact]
-    public void AFleetWithNoStrengthIsDestroyedAndOneWithNoPreviousStarDoesNotWithdraw()
+    public void WithdrawReturnsOnlyToAPreviousStarAndAFleetWithNoStrengthIsDestroyed()
     {
         using Play play = new Play();
         Fleet fleet = Launch(play, 20);
         fleet.Withdraw();
         play.Do("wait " + Engine.rules.cycleTime * 6);
         Assert.Equal(Star(0).transform, fleet.GetAtStar());
-        Assert.Contains(fleet, FleetsAt(0));
+        Transform next = Star(0).GetConnectedTransforms()[0];
+        Engine.Capture(next.GetComponent<StarScript>().GetIndex(), 0);
+        fleet.SetOrders(new FleetItinerary(new[] { next }));
+        Assert.True(play.Until(() => fleet.GetAtStar() == next));
+        fleet.Withdraw();
+        Assert.True(play.Until(() => fleet.GetAtStar() == Star(0).transform));
         fleet.DepleteStrength(100f);
         Assert.True(play.Until(() => !FleetsAt(0).Contains(fleet)));
     }

@@ -38,6 +38,19 @@ public class Play : IDisposable
         return condition();
     }
 
+    // From now on the game runs in real time, for a peer in another process to keep up.
+    public void InRealTime()
+    {
+        game.runFor = seconds =>
+        {
+            for (float t = 0; t < seconds; t += Game.FrameTime)
+            {
+                game.Frame();
+                System.Threading.Thread.Sleep((int)(Game.FrameTime * 1000));
+            }
+        };
+    }
+
     public GUIControl Control(string text, string kind = null)
     {
         return GUI.lastPass.FirstOrDefault(c => c.text == text && (kind == null || c.kind == kind));

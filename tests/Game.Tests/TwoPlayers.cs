@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 // Runs two instances of the start as processes on loopback, each with a typed script, and returns what each printed.
 public static class TwoPlayers
 {
-    private static Task<string> Start(string script)
+    public static Task<string> Start(string script)
     {
         string dir = Directory.CreateTempSubdirectory().FullName;
         ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + typeof(Game).Assembly.Location + "\"")

@@ -1,0 +1,61 @@
+using System.Linq;
+using System.Threading.Tasks;
+using HelperClasses;
+using UnityEngine;
+using Xunit;
+using static Sights;
+
+// J17 combat at an enemy star and J18 the fight box: this process hosts, a second instance joins.
+public class CombatTests
+{
+    [Fact]
+    public void AttackedStarsAreWarnedFoughtLostOrDefendedAndAFleetWithdraws()
+    {
+        using Play play = new Play();
+        Engine.rules.numInField = 5;
+        Engine.rules.maxConnectionDistance = 1000f;
+        Engine.rules.cycleTime = 0.5f;
+        play.InRealTime();
+        play.Host();
+        Task<string> client = TwoPlayers.Start("click 640 650; wait 2; click 1185 690" + string.Concat(Enumerable.Repeat("; wait 2; screen", 14)));
+        Assert.True(play.Until(() => Scene.objects.Count(o => o.GetComponent<PlayerScript>() != null) == 2
+            && Scene.objects.All(o => o.GetComponent<PlayerScript>() == null || o.GetComponent<PlayerScript>().GetReady()), 15));
+        play.Click("BEGIN");
+        play.Do("wait 1");
+        PlayerScript me = Star(0).GetOwner(), enemy = Star(1).GetOwner();
+        Engine.Capture(2, enemy.playerNumber);
+        PlanetClass before = Star(2).GetInfo().planetClass;
+        Assert.True(play.Until(() => Star(0).GetInfo().hiveDudes >= 60));
+        Engine.LaunchShips(0, 5);
+        Engine.LaunchShips(0, 55);
+        play.Do("wait 0.1");
+        Fleet[] fleets = Star(0).GetInfo().GetFleets();
+        fleets[0].SetOrders(new FleetItinerary(new[] { Star(2).transform }));
+        fleets[1].SetOrders(new FleetItinerary(new[] { Star(1).transform }));
+        me.ForceSelectStar(1);
+        Assert.True(play.Until(() => Star(1).GetInfo().underAttack));
+        Engine.rules.cycleTime = 3f;
+        Assert.Equal(Engine.rules.maxHivePop, Star(1).GetInfo().hiveDudes);
+        Assert.True(Star(1).GetInfo().spireDudes < 2 * Engine.rules.maxSpirePop);
+        Assert.Equal(me, Star(2).GetOwner());
+        Assert.Equal(before == PlanetClass.BARREN ? before : before - 1, Star(2).GetInfo().planetClass);
+        Assert.Equal(0, Star(2).GetInfo().spires);
+
+        play.Do("wait 0.1");
+        play.Click(GUI.lastPass.First(c => c.text == "battle"), "fight box");
+        play.Do("wait 2.5");
+        Assert.Contains(GUI.lastPass, c => c.text.StartsWith("Defender: "));
+        Assert.NotNull(play.Control(me.playerName + ": " + (int)fleets[1].GetStrength(), "Label"));
+        Assert.True(fleets[1].GetStrength() < 55f);
+        play.Click(GUI.lastPass.First(c => c.text == "retreat"), "withdraw");
+        Assert.True(play.Until(() => fleets[1].GetAtStar() == Star(0).transform || fleets[1].GetStrength() <= 0));
+        Assert.True(play.Until(() => !Star(1).GetInfo().underAttack));
+        Assert.Equal(enemy, Star(1).GetOwner());
+        play.Do("wait 4");
+        play.Dispose();
+
+        string seen = client.Result;
+        Assert.Contains("Planet at " + Star(1).GetName() + " is under attack!!", seen);
+        Assert.Contains("Successfully defended planet at " + Star(1).GetName(), seen);
+    }
+}
