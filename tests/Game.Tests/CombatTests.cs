@@ -12,14 +12,7 @@ public class CombatTests
     public void AttackedStarsAreWarnedFoughtLostOrDefendedAndAFleetWithdraws()
     {
         using Play play = new Play();
-        Engine.rules.numInField = 5;
-        Engine.rules.maxConnectionDistance = 1000f;
-        Engine.rules.cycleTime = 0.5f;
-        play.InRealTime();
-        play.Host();
-        Task<string> client = TwoPlayers.Start("click 640 650; wait 2; click 1185 690" + string.Concat(Enumerable.Repeat("; wait 2; screen", 14)));
-        Assert.True(play.Until(() => Scene.objects.Count(o => o.GetComponent<PlayerScript>() != null) == 2
-            && Scene.objects.All(o => o.GetComponent<PlayerScript>() == null || o.GetComponent<PlayerScript>().GetReady()), 15));
+        Task<string> client = play.HostWithClient(string.Concat(Enumerable.Repeat("wait 2; screen; ", 14)));
         play.Click("BEGIN");
         play.Do("wait 1");
         PlayerScript me = Star(0).GetOwner(), enemy = Star(1).GetOwner();

@@ -12,14 +12,8 @@ public class EndTests
     public void OwningTheShareWinsLosingEveryStarLosesAndMainMenuStartsOver()
     {
         using Play play = new Play();
-        Engine.rules.numInField = 5;
         Engine.rules.victoryPercentage = 0.6f;
-        Engine.rules.cycleTime = 0.5f;
-        play.InRealTime();
-        play.Host();
-        Task<string> client = TwoPlayers.Start("click 640 650; wait 2; click 1185 690; wait 7; screen; click 640 360; wait 1; screen");
-        Assert.True(play.Until(() => Scene.objects.Count(o => o.GetComponent<PlayerScript>() != null) == 2
-            && Scene.objects.All(o => o.GetComponent<PlayerScript>() == null || o.GetComponent<PlayerScript>().GetReady()), 15));
+        Task<string> client = play.HostWithClient("wait 7; screen; click 640 360; wait 1; screen");
         play.Click("BEGIN");
         play.Do("wait 1");
         Engine.Capture(1, 0);
