@@ -14,8 +14,8 @@ public class NetworkTests
     [Fact]
     public void JoinListsBothPlayersInBothLobbies()
     {
-        (string host, string client) = TwoPlayers.Run("wait 4; screen; wait 3",
-            "wait 1; click 316 30; type Bob; wait 0.3; click 436 30; wait 2; screen");
+        (string host, string client) = TwoPlayers.Run("wait 6; screen; wait 4",
+            "wait 1; click 316 30; type Bob; wait 0.3; click 436 30; wait 2; screen; wait 3");
         foreach (string output in new[] { host, client })
         {
             string lobby = LastScreen(output);
@@ -40,8 +40,8 @@ public class NetworkTests
     public void BeginWaitsForReadyThenBothGetTheSameFieldAndOwnHomeworlds()
     {
         (string host, string client) = TwoPlayers.Run(
-            "wait 3; click 1185 690; wait 1; screen; wait 2; screen; click 1185 690; wait 4; objects; screen; wait 4",
-            "wait 2.5; click 1185 690; wait 8; objects; screen");
+            "wait 4; click 1185 690; wait 1; screen; wait 3; screen; click 1185 690; wait 4; objects; screen; wait 6",
+            "wait 2.5; click 1185 690; wait 9; objects; screen");
         string[] hostScreens = host.Split("\n0 ");
         Assert.Contains("Button \"BEGIN\"", hostScreens[1]);
         Assert.Matches("Label \"Player \\(lol\\)\" 30 60 196 30\n\\d+ Toggle \"\" value=on", hostScreens[2]);
@@ -59,8 +59,8 @@ public class NetworkTests
     public void ChatShowsOnBothPeersInLobbyAndInGame()
     {
         (string host, string client) = TwoPlayers.Run(
-            "wait 3; click 1185 690; wait 3; key return; wait 0.3; type hi there; wait 0.3; key return; wait 2",
-            "wait 0.5; click 900 320; type hello; wait 0.2; click 1215 325; wait 0.5; click 1185 690; wait 5; screen");
+            "wait 5; click 1185 690; wait 3; key return; wait 0.3; type hi there; wait 0.3; key return; wait 4",
+            "wait 0.5; click 900 320; type hello; wait 0.2; click 1215 325; wait 0.5; click 1185 690; wait 7; screen");
         string clientScreen = LastScreen(client);
         Assert.Contains("Label \"Player (lol): hello\"", clientScreen);
         Assert.Contains("Label \"Player (lol): hi there\"", clientScreen);
@@ -87,11 +87,11 @@ public class NetworkTests
     public void ALeaverIsCleanedUpAndTheServerGoingSendsClientsToTheMenu()
     {
         (string host, string client) = TwoPlayers.Run(
-            "wait 2.5; click 1185 690; wait 6",
-            "wait 0.5; click 1185 690; wait 4; quit");
+            "wait 4; click 1185 690; wait 8",
+            "wait 0.5; click 1185 690; wait 6; quit");
         Assert.Contains("Clean up after player 1", host);
         Assert.Contains("Abandoning star", host);
-        (host, client) = TwoPlayers.Run("wait 2", "wait 4; screen");
+        (host, client) = TwoPlayers.Run("wait 4", "wait 5; screen");
         Assert.Contains("Button \"Host\"", LastScreen(client));
     }
 }

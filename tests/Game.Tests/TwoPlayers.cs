@@ -20,12 +20,12 @@ public static class TwoPlayers
         return process.StandardOutput.ReadToEndAsync();
     }
 
-    // The host clicks Host at once; the client starts a second later and clicks Join at once.
+    // The host clicks Host at once; the client starts a second later and clicks Join a second after its start.
     public static (string host, string client) Run(string hostScript, string clientScript)
     {
         Task<string> host = Start("click 640 530; " + hostScript);
         Task.Delay(1000).Wait();
-        Task<string> client = Start("click 640 650; " + clientScript);
+        Task<string> client = Start("wait 1; click 640 650; " + clientScript);
         return (host.Result, client.Result);
     }
 }
