@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
+using System.Threading;
 using System.IO;
 using UnityEngine;
 
@@ -35,6 +37,7 @@ public class Game
         Input.axes["Horizontal"] = new[] { "left", "right" };
         Input.axes["Vertical"] = new[] { "down", "up" };
         Network.Disconnect();
+        HelperClasses.UI.registeredRects.Clear();
         Scene.Clear();
         Application.levelBuilder = GameScene.Build;
         GameScene.Build(0);
@@ -43,6 +46,29 @@ public class Game
     public void Frame()
     {
         Scene.RunFrame(FrameTime);
+    }
+
+    private readonly Stopwatch clock = Stopwatch.StartNew();
+    private double nextFrameAt;
+
+    // Runs a frame when the clock reaches it, at the fixed rate.
+    public void FrameOnTime()
+    {
+        nextFrameAt = Math.Max(nextFrameAt + FrameTime, clock.Elapsed.TotalSeconds - FrameTime);
+        int ahead = (int)((nextFrameAt - clock.Elapsed.TotalSeconds) * 1000);
+        if (ahead > 0)
+            Thread.Sleep(ahead);
+        Frame();
+    }
+
+    // From now on waits let the game run in real time.
+    public void InRealTime()
+    {
+        runFor = seconds =>
+        {
+            for (float t = 0; t < seconds; t += FrameTime)
+                FrameOnTime();
+        };
     }
 
     // Carries out one command, then runs a frame. Returns false at quit.

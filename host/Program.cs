@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Concurrent;
-using System.Diagnostics;
 using System.Threading;
 
 // The start: one game instance, frames in real time, one typed command a line from standard input.
@@ -18,21 +17,7 @@ public static class Program
         }) { IsBackground = true }.Start();
 
         Game game = new Game(Console.Out);
-        Stopwatch clock = Stopwatch.StartNew();
-        double next = 0;
-        Action frameOnTime = () =>
-        {
-            next += Game.FrameTime;
-            int ahead = (int)((next - clock.Elapsed.TotalSeconds) * 1000);
-            if (ahead > 0)
-                Thread.Sleep(ahead);
-            game.Frame();
-        };
-        game.runFor = seconds =>
-        {
-            for (float t = 0; t < seconds; t += Game.FrameTime)
-                frameOnTime();
-        };
+        game.InRealTime();
         while (true)
         {
             if (lines.TryTake(out string command))
@@ -43,7 +28,7 @@ public static class Program
             else if (lines.IsCompleted)
                 break;
             else
-                frameOnTime();
+                game.FrameOnTime();
         }
         Console.Out.Flush();
         Environment.Exit(0);

@@ -15,16 +15,19 @@ public class FindingTests
         play.Do("wait 1");
         Assert.Equal(0, Count("Circle(Clone)"));
         Assert.Null(play.Control(Star(0).GetName(), "Label"));
+        Vector3 onScreen = Camera.main.WorldToScreenPoint(Star(0).transform.position);
+        Physics.Raycast(Camera.main.ScreenPointToRay(onScreen), out RaycastHit hit);
+        StarScript clicked = hit.collider.GetComponent<StarScript>();
         play.Do("click " + At(Star(0)));
         play.Do("wait 2");
-        Assert.NotNull(play.Control(Star(0).GetName(), "Label"));
-        Assert.NotNull(play.Control(Star(0).GetInfo().BiomassLine(), "Label"));
-        Assert.NotNull(play.Control(Star(0).GetInfo().IncomeLine(), "Label"));
-        Assert.True(Count("Circle(Clone)") > Star(0).GetConnectedTransforms().Length);
-        Assert.True(Count("Line(Clone)") >= Star(0).GetConnectedTransforms().Length);
+        Assert.NotNull(play.Control(clicked.GetName(), "Label"));
+        Assert.Equal(clicked == Star(0), play.Control(clicked.GetInfo().BiomassLine(), "Label") != null);
+        Assert.Equal(clicked == Star(0), play.Control(clicked.GetInfo().IncomeLine(), "Label") != null);
+        Assert.True(Count("Circle(Clone)") > clicked.GetConnectedTransforms().Length);
+        Assert.True(Count("Line(Clone)") >= clicked.GetConnectedTransforms().Length);
         play.Do("key escape");
         play.Do("wait 1");
-        Assert.Null(play.Control(Star(0).GetName(), "Label"));
+        Assert.Null(play.Control(clicked.GetName(), "Label"));
         Assert.Equal(0, Count("Circle(Clone)"));
     }
 

@@ -38,19 +38,6 @@ public class Play : IDisposable
         return condition();
     }
 
-    // From now on the game runs in real time, for a peer in another process to keep up.
-    public void InRealTime()
-    {
-        game.runFor = seconds =>
-        {
-            for (float t = 0; t < seconds; t += Game.FrameTime)
-            {
-                game.Frame();
-                System.Threading.Thread.Sleep((int)(Game.FrameTime * 1000));
-            }
-        };
-    }
-
     public GUIControl Control(string text, string kind = null)
     {
         return GUI.lastPass.FirstOrDefault(c => c.text == text && (kind == null || c.kind == kind));
@@ -89,7 +76,7 @@ public class Play : IDisposable
         Sights.Engine.rules.numInField = 5;
         Sights.Engine.rules.maxConnectionDistance = 1000f;
         Sights.Engine.rules.cycleTime = 0.5f;
-        InRealTime();
+        game.InRealTime();
         Host();
         System.Threading.Tasks.Task<string> client = TwoPlayers.Start("click 640 650; wait 2; click 1185 690; " + clientScript);
         Assert.True(Until(() => Scene.objects.Count(o => o.GetComponent<PlayerScript>() != null) == 2
