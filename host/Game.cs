@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
-using System.Threading;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 
 // One game instance: the scene that GameScene builds, its frames, and the typed commands.
@@ -20,18 +20,14 @@ public class Game
 
     private readonly TextWriter output;
     private List<GUIControl> shown = new List<GUIControl>();
-
-    // Lets the game run this many seconds; the tests run the frames at once, the start in real time.
-    public Action<float> runFor;
+    private readonly Stopwatch clock = Stopwatch.StartNew();
+    private double nextFrameAt;
+    // The start runs in real time; the tests run the frames at once.
+    private bool realTime;
 
     public Game(TextWriter output)
     {
         this.output = output;
-        runFor = seconds =>
-        {
-            for (float t = 0; t < seconds; t += FrameTime)
-                Frame();
-        };
         for (int i = 0; i < ButtonKeys.GetLength(0); i++)
             Input.buttons[ButtonKeys[i, 0]] = ButtonKeys[i, 1];
         Input.axes["Horizontal"] = new[] { "left", "right" };
@@ -48,9 +44,6 @@ public class Game
         Scene.RunFrame(FrameTime);
     }
 
-    private readonly Stopwatch clock = Stopwatch.StartNew();
-    private double nextFrameAt;
-
     // Runs a frame when the clock reaches it, at the fixed rate.
     public void FrameOnTime()
     {
@@ -64,11 +57,19 @@ public class Game
     // From now on waits let the game run in real time.
     public void InRealTime()
     {
-        runFor = seconds =>
+        realTime = true;
+    }
+
+    // Lets the game run this many seconds.
+    private void RunFor(float seconds)
+    {
+        for (float t = 0; t < seconds; t += FrameTime)
         {
-            for (float t = 0; t < seconds; t += FrameTime)
+            if (realTime)
                 FrameOnTime();
-        };
+            else
+                Frame();
+        }
     }
 
     // Carries out one command, then runs a frame. Returns false at quit.
@@ -107,11 +108,11 @@ public class Game
                 break;
             case "hold":
                 Input.PressKey(args[0]);
-                runFor(Number(args[1]));
+                RunFor(Number(args[1]));
                 Input.ReleaseKey(args[0]);
                 break;
             case "wait":
-                runFor(Number(args[0]));
+                RunFor(Number(args[0]));
                 break;
             case "":
                 break;
