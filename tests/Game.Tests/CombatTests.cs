@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using HelperClasses;
 using UnityEngine;
@@ -20,9 +22,15 @@ public class CombatTests
         PlanetClass before = Star(2).GetInfo().planetClass;
         Assert.True(play.Until(() => Star(0).GetInfo().hiveDudes >= 60));
         Engine.LaunchShips(0, 5);
-        Engine.LaunchShips(0, 55);
+        Engine.LaunchShips(0, 50);
+        Engine.LaunchShips(0, 5);
         play.Do("wait 0.1");
-        Fleet[] fleets = Star(0).GetInfo().GetFleets();
+        play.Click(GUI.lastPass.First(c => c.text == "military" && c.tooltip == "THIG"), "fleet box");
+        play.Do("wait 2.5");
+        play.Click(play.Tip("Merge with this fleet"), "merge");
+        play.Do("wait 0.1");
+        Fleet[] fleets = Star(0).GetInfo().GetFleets().Reverse().ToArray();
+        Assert.Equal(55f, fleets[1].GetStrength());
         fleets[0].SetOrders(new FleetItinerary(new[] { Star(2).transform }));
         fleets[1].SetOrders(new FleetItinerary(new[] { Star(1).transform }));
         me.ForceSelectStar(1);
@@ -48,6 +56,10 @@ public class CombatTests
         play.Dispose();
 
         string seen = client.Result;
+        // The joined game holds the fleets as merged: as many fleets when the orders come, and the merged one fights at 55.
+        Assert.All(Regex.Matches(seen, @"^\d+$", RegexOptions.Multiline), m => Assert.Equal("2", m.Value));
+        Assert.Contains(Regex.Matches(seen, @"Fleet Took (\S+) damage, now at strength (\S+)"),
+            m => System.Math.Abs(float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) + float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture) - 55f) < 0.01f);
         Assert.Contains("Planet at " + Star(1).GetName() + " is under attack!!", seen);
         Assert.Contains("Successfully defended planet at " + Star(1).GetName(), seen);
     }

@@ -82,6 +82,13 @@ public class GameEngine : MonoBehaviour {
 	private void NetLand(int fleetIndex){
 		fleets [fleetIndex].LandHere ();
 	}
+	public void MergeFleets(Fleet keep, Fleet mergeIn){
+		networkView.RPC ("NetMerge", RPCMode.All, new object[]{FleetToIndex(keep), FleetToIndex(mergeIn)});
+	}
+	[RPC]
+	private void NetMerge(int keepIndex, int mergeIndex){
+		fleets [keepIndex].Merge (fleets [mergeIndex]);
+	}
 	public void AddPlayer(GameObject newPlayer){
 		NetworkViewID newID = newPlayer.networkView.viewID;
 		if (Network.isServer) {

@@ -1219,7 +1219,7 @@ public class VectorGui: MonoBehaviour
 				if (GUI.Button(new Rect(130, 30 * j, 30, 30), new GUIContent(textures.mergeIcon, "Merge with this fleet")))
 				{
 					AudioSource.PlayClipAtPoint(sounds.buttonPress, Vector3.zero);
-					fleets[j].Merge(fleets[box.selectedInGrid]);
+					engine.MergeFleets(fleets[j], fleets[box.selectedInGrid]);
 				}
 				fleets[j].DrawFleetPath(false, Color.red);
 				fleets[j].selected = false;
