@@ -25,8 +25,7 @@ public class CombatTests
         Engine.LaunchShips(0, 50);
         Engine.LaunchShips(0, 5);
         play.Do("wait 0.1");
-        play.Click(GUI.lastPass.First(c => c.text == "military" && c.tooltip == "THIG"), "fleet box");
-        play.Do("wait 2.5");
+        play.OpenFleetBox();
         play.Click(play.Tip("Merge with this fleet"), "merge");
         play.Do("wait 0.1");
         Fleet[] fleets = Star(0).GetInfo().GetFleets().Reverse().ToArray();

@@ -20,12 +20,6 @@ public class FleetTests
         return FleetsAt(0).Last();
     }
 
-    private static void OpenFleetBox(Play play)
-    {
-        play.Click(GUI.lastPass.First(c => c.text == "military" && c.tooltip == "THIG"), "fleet box");
-        play.Do("wait 2.5");
-    }
-
     [Fact]
     public void MilitaryBoxLaunchesTheTroopsPickedOnTheSlider()
     {
@@ -57,7 +51,7 @@ public class FleetTests
     {
         using Play play = new Play();
         Fleet fleet = Launch(play, 30);
-        OpenFleetBox(play);
+        play.OpenFleetBox();
         Assert.NotNull(play.Control("1: 30", "Grid"));
         play.Click(play.Tip("Set waypoints"), "waypoints");
         play.Do("wait 0.2");
@@ -103,7 +97,7 @@ public class FleetTests
         using Play play = new Play();
         Launch(play, 20, 10);
         Engine.LaunchShips(0, 10);
-        OpenFleetBox(play);
+        play.OpenFleetBox();
         play.Click(play.Tip("Merge with this fleet"), "merge");
         play.Do("wait 0.2");
         Fleet merged = FleetsAt(0).Single();

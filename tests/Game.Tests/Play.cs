@@ -84,6 +84,12 @@ public class Play : IDisposable
         return client;
     }
 
+    public void OpenFleetBox()
+    {
+        Click(GUI.lastPass.First(c => c.text == "military" && c.tooltip == "THIG"), "fleet box");
+        Do("wait 2.5");
+    }
+
     public void Begin()
     {
         Host();
