@@ -78,47 +78,56 @@ public class Game
         string[] words = line.Trim().Split(' ', 2);
         string rest = words.Length > 1 ? words[1] : "";
         string[] args = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        switch (words[0])
+        try
         {
-            case "quit":
-                return false;
-            case "screen":
-                shown = GUI.lastPass;
-                for (int i = 0; i < shown.Count; i++)
-                    output.WriteLine(i + " " + shown[i]);
-                break;
-            case "objects":
-                Objects();
-                break;
-            case "click" when args.Length == 1:
-                Rect r = shown[int.Parse(args[0])].rect;
-                GUI.Click(r.x + r.width / 2, r.y + r.height / 2);
-                break;
-            case "click":
-                GUI.Click(Number(args[0]), Number(args[1]));
-                break;
-            case "move":
-                Input.mousePosition = new Vector3(Number(args[0]), Screen.height - Number(args[1]), 0);
-                break;
-            case "type":
-                GUI.Type(rest);
-                break;
-            case "key":
-                Input.TapKey(rest);
-                break;
-            case "hold":
-                Input.PressKey(args[0]);
-                RunFor(Number(args[1]));
-                Input.ReleaseKey(args[0]);
-                break;
-            case "wait":
-                RunFor(Number(args[0]));
-                break;
-            case "":
-                break;
-            default:
-                output.WriteLine("unknown command: " + line);
-                break;
+            switch (words[0])
+            {
+                case "quit":
+                    return false;
+                case "screen":
+                    shown = GUI.lastPass;
+                    for (int i = 0; i < shown.Count; i++)
+                        output.WriteLine(i + " " + shown[i]);
+                    break;
+                case "objects":
+                    Objects();
+                    break;
+                case "click" when args.Length == 1:
+                    Rect r = shown[int.Parse(args[0])].rect;
+                    GUI.Click(r.x + r.width / 2, r.y + r.height / 2);
+                    break;
+                case "click":
+                    GUI.Click(Number(args[0]), Number(args[1]));
+                    break;
+                case "move":
+                    Input.mousePosition = new Vector3(Number(args[0]), Screen.height - Number(args[1]), 0);
+                    break;
+                case "type":
+                    GUI.Type(rest);
+                    break;
+                case "key":
+                    Input.TapKey(rest);
+                    break;
+                case "hold":
+                    float seconds = Number(args[1]);
+                    Input.PressKey(args[0]);
+                    RunFor(seconds);
+                    Input.ReleaseKey(args[0]);
+                    break;
+                case "wait":
+                    RunFor(Number(args[0]));
+                    break;
+                case "":
+                    break;
+                default:
+                    output.WriteLine("unknown command: " + line);
+                    break;
+            }
+        }
+        // A typo in a command (a missing or wrong number, a control not on the last screen) is only reported.
+        catch (Exception e) when (e is FormatException || e is OverflowException || e is IndexOutOfRangeException || e is ArgumentOutOfRangeException)
+        {
+            output.WriteLine("bad command: " + line);
         }
         Frame();
         return true;

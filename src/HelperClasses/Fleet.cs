@@ -60,6 +60,7 @@ namespace HelperClasses
 				{
 					engine.lineControl.RemoveLine(currentPathLines[i]);
 				}
+				drawingCurrent = false;
 			}
 		}
 		public void SetRecieving(int numToRecieve)
@@ -192,6 +193,7 @@ namespace HelperClasses
 			if (dudes <= 0)
 			{
 				Destroy();
+				return;
 			}
 			if (toStar == atStar)
 			{

@@ -252,7 +252,7 @@ public class PlayerScript : MonoBehaviour {
 				}
 			}
 		}
-		return 9999;
+		return myStars[0];
 	}
 	
 	public void AddFleet(HelperClasses.Fleet newFleet) {
@@ -404,6 +404,7 @@ public class PlayerScript : MonoBehaviour {
 			timeInOverview = 0f;
 			if(focussed) {
 				engine.stars.GetStarAtIndex(selected).DeFocus();
+				focussed = false;
 			}
 			AudioSource.PlayClipAtPoint(sounds.overviewOn, Vector3.zero);
 			

@@ -133,12 +133,10 @@ namespace UnityEngine
                 Network.SendRpc(viewID.id, methodName, mode == RPCMode.Server ? Network.ToServer : Network.ToOthers, 0, args, null);
         }
 
+        // Goes out over the connection only: the scripts run a call for their own player directly.
         public void RPC(string methodName, NetworkPlayer target, params object[] args)
         {
-            if (target == Network.player)
-                Network.Invoke(viewID.id, methodName, args);
-            else
-                Network.SendRpc(viewID.id, methodName, Network.ToPlayer, target.id, args, null);
+            Network.SendRpc(viewID.id, methodName, Network.ToPlayer, target.id, args, null);
         }
     }
 

@@ -14,9 +14,7 @@ public class CombatTests
     public void AttackedStarsAreWarnedFoughtLostOrDefendedAndAFleetWithdraws()
     {
         using Play play = new Play();
-        Task<string> client = play.HostWithClient(string.Concat(Enumerable.Repeat("wait 2; screen; ", 14)));
-        play.Click("BEGIN");
-        play.Do("wait 1");
+        Task<string> client = play.BeginWithClient(string.Concat(Enumerable.Repeat("wait 2; screen; ", 14)));
         PlayerScript me = Star(0).GetOwner(), enemy = Star(1).GetOwner();
         Engine.Capture(2, enemy.playerNumber);
         PlanetClass before = Star(2).GetInfo().planetClass;
@@ -61,5 +59,24 @@ public class CombatTests
             m => System.Math.Abs(float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) + float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture) - 55f) < 0.01f);
         Assert.Contains("Planet at " + Star(1).GetName() + " is under attack!!", seen);
         Assert.Contains("Successfully defended planet at " + Star(1).GetName(), seen);
+    }
+
+    // J22 at a fight: the leaver's star under attack goes neutral and the game goes on.
+    [Fact]
+    public void AStarLeftWhileUnderAttackGoesNeutral()
+    {
+        using Play play = new Play();
+        Task<string> client = play.BeginWithClient("wait 20");
+        PlayerScript enemy = Star(1).GetOwner();
+        Assert.True(play.Until(() => Star(0).GetInfo().hiveDudes >= 20));
+        Engine.LaunchShips(0, 20);
+        play.Do("wait 0.1");
+        Star(0).GetInfo().GetFleets()[0].SetOrders(new FleetItinerary(new[] { Star(1).transform }));
+        Assert.True(play.Until(() => Star(1).GetInfo().underAttack));
+        enemy.KillPlayer();
+        play.Do("wait 1");
+        Assert.Null(Star(1).GetOwner());
+        Assert.DoesNotContain("NullReferenceException", play.log.ToString());
+        client.Wait();
     }
 }

@@ -13,9 +13,7 @@ public class EndTests
     {
         using Play play = new Play();
         Engine.rules.victoryPercentage = 0.6f;
-        Task<string> client = play.HostWithClient("wait 7; screen; click 640 360; wait 1; screen");
-        play.Click("BEGIN");
-        play.Do("wait 1");
+        Task<string> client = play.BeginWithClient("wait 7; screen; click 640 360; wait 1; screen");
         Engine.Capture(1, 0);
         play.Do("wait 1");
         Assert.Null(play.Control("YOU WIN"));
@@ -32,6 +30,17 @@ public class EndTests
         Assert.Contains("Label \"YOU LOSE\"", screens[screens.Length - 2]);
         Assert.Contains("Button \"MAIN MENU\"", screens[screens.Length - 2]);
         Assert.Contains("Button \"Host\"", screens[screens.Length - 1]);
+    }
+
+    [Fact]
+    public void TheHostLosesWhenItHasNoStarsLeft()
+    {
+        using Play play = new Play();
+        Engine.rules.victoryPercentage = 0.6f;
+        Task<string> client = play.BeginWithClient("wait 6");
+        Engine.Capture(0, Star(1).GetOwner().playerNumber);
+        Assert.True(play.Until(() => play.Control("YOU LOSE") != null, 5));
+        client.Wait();
     }
 
     [Fact]

@@ -82,6 +82,16 @@ public class FindingTests
         Assert.Equal(0, me.GetNextStar(true));
         Assert.Equal(7, me.GetNextStar(false));
         Assert.True((play.Find<SpaceCamOrbit>().transform.position - Star(9).transform.position).magnitude < 20f);
+        // From a star not one's own, or from none, the first own star comes next.
+        me.ForceSelectStar(1);
+        play.Do("wait 3");
+        play.Do("key n");
+        play.Do("wait 4");
+        Assert.NotNull(play.Control(Star(0).GetName(), "Label"));
+        play.Do("key escape");
+        play.Do("click 765 695");
+        play.Do("wait 4");
+        Assert.NotNull(play.Control(Star(0).GetName(), "Label"));
     }
 
     [Fact]
@@ -89,6 +99,8 @@ public class FindingTests
     {
         using Play play = new Play();
         play.Begin();
+        play.Do("key f");
+        play.Do("wait 2");
         play.Click("overview");
         play.Do("wait 3");
         Assert.True(Camera.main.transform.localPosition.z < -200f);

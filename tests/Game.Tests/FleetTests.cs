@@ -50,7 +50,7 @@ public class FleetTests
     public void WaypointsDrawTheRouteAndTheFleetWaitsJumpsAndArrives()
     {
         using Play play = new Play();
-        Fleet fleet = Launch(play, 30);
+        Fleet fleet = Launch(play, 30, 5);
         play.OpenFleetBox();
         Assert.NotNull(play.Control("1: 30", "Grid"));
         play.Click(play.Tip("Set waypoints"), "waypoints");
@@ -65,6 +65,18 @@ public class FleetTests
         play.Do("wait 0.2");
         Assert.False(fleet.selected);
         float ordered = Time.time, cycle = Engine.rules.cycleTime;
+        // A path turned off when another fleet is picked is drawn again when it is picked again.
+        Engine.LaunchShips(0, 5);
+        play.Do("wait 0.1");
+        foreach (string pick in new[] { "2: 5", "1: 30", "2: 5" })
+        {
+            play.Click(pick, "Grid");
+            play.Do("wait 1");
+        }
+        int before = RedLines();
+        play.Click("1: 30", "Grid");
+        play.Do("wait 0.1");
+        Assert.True(RedLines() > before);
         Assert.True(play.Until(() => !FleetsAt(0).Contains(fleet)));
         float left = Time.time;
         Assert.True(left - ordered > cycle);
@@ -98,6 +110,8 @@ public class FleetTests
         Launch(play, 20, 10);
         Engine.LaunchShips(0, 10);
         play.OpenFleetBox();
+        play.Click("2: 10", "Grid");
+        play.Do("wait 0.1");
         play.Click(play.Tip("Merge with this fleet"), "merge");
         play.Do("wait 0.2");
         Fleet merged = FleetsAt(0).Single();

@@ -70,8 +70,8 @@ public class Play : IDisposable
         Do("wait 0.5");
     }
 
-    // Hosts a small field with quick cycles in real time; a second instance joins with this script and gets ready.
-    public System.Threading.Tasks.Task<string> HostWithClient(string clientScript)
+    // Hosts a small field with quick cycles in real time; a second instance joins with this script and gets ready; then begins.
+    public System.Threading.Tasks.Task<string> BeginWithClient(string clientScript)
     {
         Sights.Engine.rules.numInField = 5;
         Sights.Engine.rules.maxConnectionDistance = 1000f;
@@ -81,6 +81,8 @@ public class Play : IDisposable
         System.Threading.Tasks.Task<string> client = TwoPlayers.Start("click 640 650; wait 2; click 1185 690; " + clientScript);
         Assert.True(Until(() => Scene.objects.Count(o => o.GetComponent<PlayerScript>() != null) == 2
             && Scene.objects.All(o => o.GetComponent<PlayerScript>() == null || o.GetComponent<PlayerScript>().GetReady()), 15));
+        Click("BEGIN");
+        Do("wait 1");
         return client;
     }
 

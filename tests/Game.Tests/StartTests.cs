@@ -21,6 +21,10 @@ public class StartTests
         Quaternion before = play.Find<SpaceCamOrbit>().transform.rotation;
         play.Do("wait 2");
         Assert.NotEqual(before.y, play.Find<SpaceCamOrbit>().transform.rotation.y);
+        play.Do("click 99");
+        play.Do("hold left");
+        play.Do("move 3 x");
+        Assert.Contains("bad command: move 3 x", play.log.ToString());
     }
 
     [Fact]

@@ -99,7 +99,7 @@ public class ChatGUI : MonoBehaviour {
 	void OnGUI(){
 		if (inLobby && Network.peerType != NetworkPeerType.Disconnected) {
 			GUI.Box (new Rect (Screen.width/2, 15, Screen.width/2 - 15, Screen.height/3), string.Empty);
-			GUI.BeginScrollView (new Rect (Screen.width/2, 15, Screen.width/2 - 15, Screen.height/3), lobbyChatWindowLoc, new Rect (0, 0, Screen.width/2 - 50, 30 * ChatBuffer.Length));
+			lobbyChatWindowLoc = GUI.BeginScrollView (new Rect (Screen.width/2, 15, Screen.width/2 - 15, Screen.height/3), lobbyChatWindowLoc, new Rect (0, 0, Screen.width/2 - 50, 30 * ChatBuffer.Length));
 			for (int i = 0; i < ChatBuffer.Length; i++) {
 				if (ChatBuffer[i].time < 10) {
 					GUI.color = new Color (ChatBuffer[i].colour.r, ChatBuffer[i].colour.g, ChatBuffer[i].colour.b, ChatBuffer[i].time / 10);

@@ -373,7 +373,12 @@ public class GameEngine : MonoBehaviour {
 		}
 	}
 	private void DeclareDefeat(PlayerScript loser){
-		networkView.RPC("YouLose", loser.networkView.owner);
+		if (loser.networkView.owner == Network.player) {
+			YouLose ();
+		}
+		else {
+			networkView.RPC("YouLose", loser.networkView.owner);
+		}
 		loser.stillIn = false;
 	}
 	[RPC]

@@ -91,7 +91,7 @@ public class PlanetScript : MonoBehaviour {
 	}
 	//function to calculate the texture appearance of a planet given it's class
 	public Texture2D SurfaceTexture(HelperClasses.PlanetClass classification){
-		Texture2D text = new Texture2D(512,512);
+		Texture2D text = null;
 
 		switch (classification){
 		case HelperClasses.PlanetClass.BARREN:
@@ -137,6 +137,14 @@ public class PlanetScript : MonoBehaviour {
 		for (int i = 0; i < information.batteries; i++){
 			GameObject battery = (GameObject)Instantiate (buildings[1], planet.transform.position, Random.rotation);
 			battery.transform.parent = planet.transform;
+		}
+		for (int i = 0; i < information.hives; i++){
+			GameObject hive = (GameObject)Instantiate (buildings[2], planet.transform.position, Random.rotation);
+			hive.transform.parent = planet.transform;
+		}
+		for (int i = 0; i < information.spires; i++){
+			GameObject spire = (GameObject)Instantiate (buildings[3], planet.transform.position, Random.rotation);
+			spire.transform.parent = planet.transform;
 		}
 	}
 	//a function to start the fading in process

@@ -334,7 +334,7 @@ public class VectorGui: MonoBehaviour
 		}
 		else if (box.rotation > 90f && box.rotation <= 110f)//end things out
 		{
-			float diff = Mathf.Lerp(0f, -1f, (box.rotation - 90f) / 30f) * line2MaxLength;
+			float diff = Mathf.Lerp(0f, -1f, (box.rotation - 90f) / 20f) * line2MaxLength;
 			newAngle = Mathf.Lerp(405f, defaultAngle + 360f, ((box.rotation - 60f) / 60f));
 			line1End = locWorld + new Vector3(Mathf.Sin(Mathf.Deg2Rad * newAngle) * line1MaxLength, Mathf.Cos(Mathf.Deg2Rad * newAngle) * line1MaxLength, 0);
 			line2End = line1End + new Vector3(diff, 0, 2);
@@ -1174,6 +1174,8 @@ public class VectorGui: MonoBehaviour
 
 		if (fleets.Length <= 0)
 			box.RotDown();
+		if (box.selectedInGrid >= fleets.Length)
+			box.selectedInGrid = 0;
 
 		for (int j = 0; j < fleets.Length; j ++)
 		{

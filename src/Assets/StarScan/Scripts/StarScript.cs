@@ -165,7 +165,7 @@ public void AddToProductionQueue(BuildingType typeToBuild)
             {
                 return;
             }
-            toAdd = 10;
+            toAdd = terraformTime;
             break;
         default:
             break;
@@ -719,7 +719,7 @@ public ConnectionsInfo addConnections(StarField stars, int maxConnections, int s
     retValue.rating = maxRating;
     retValue.index = index;
     retValue.starName = starName;
-    float randNum = Random.Range(0, 10);
+    float randNum = Random.Range(0f, 10f);
     if (randNum < 1.5)
     {
         retValue.classnumber = 0;
@@ -851,11 +851,10 @@ public Transform [] LightUp (int depth, int totalDepth, bool on, Transform [] al
         for (int i = 0; i < connectLines.Length; i++)
         {
             lineControl.RemoveLine(connectLines[i]);
-            if (box != null) { lineControl.RemoveInfoBox(box); }
-            if (fleetBox != null) { lineControl.RemoveInfoBox(fleetBox); }
-            if (fightBox != null) { lineControl.RemoveInfoBox(fightBox); }
-
         }
+        if (box != null) { lineControl.RemoveInfoBox(box); }
+        if (fleetBox != null) { lineControl.RemoveInfoBox(fleetBox); }
+        if (fightBox != null) { lineControl.RemoveInfoBox(fightBox); }
     }
     else
     {
@@ -901,6 +900,7 @@ public void Abandon()
 {
     owner = null;
     owned = false;
+    underAttack = false;
     Debug.Log("Abandoning star");
     selfCircle = new Circle(transform, new Color(1, 1, 0, 1));
 }
