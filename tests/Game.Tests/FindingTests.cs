@@ -89,6 +89,7 @@ public class FindingTests
         play.Do("wait 4");
         Assert.NotNull(play.Control(Star(0).GetName(), "Label"));
         play.Do("key escape");
+        play.Do("wait 1");
         play.Do("click 765 695");
         play.Do("wait 4");
         Assert.NotNull(play.Control(Star(0).GetName(), "Label"));

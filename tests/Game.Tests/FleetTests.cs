@@ -51,12 +51,24 @@ public class FleetTests
     {
         using Play play = new Play();
         Fleet fleet = Launch(play, 30, 5);
+        Engine.LaunchShips(0, 5);
         play.OpenFleetBox();
         Assert.NotNull(play.Control("1: 30", "Grid"));
+        // An arrow key holds off the camera's idle spin while the test aims at stars.
+        play.Do("key left");
         play.Click(play.Tip("Set waypoints"), "waypoints");
         play.Do("wait 0.2");
-        StarScript target = Star(0).GetConnectedTransforms().Select(t => t.GetComponent<StarScript>())
-            .First(s => !GUI.lastPass.Any(c => c.rect.Contains(new Vector3(Camera.main.WorldToScreenPoint(s.transform.position).x, Screen.height - Camera.main.WorldToScreenPoint(s.transform.position).y, 0))));
+        // A neighbour that no box covers and no nearer star hides.
+        StarScript target = Star(0).GetConnectedTransforms().Select(t => t.GetComponent<StarScript>()).First(s =>
+        {
+            Vector3 p = Camera.main.WorldToScreenPoint(s.transform.position);
+            return !GUI.lastPass.Any(c => c.rect.Contains(new Vector3(p.x, Screen.height - p.y, 0)))
+                && Physics.Raycast(Camera.main.ScreenPointToRay(p), out RaycastHit hit) && hit.collider.transform == s.transform;
+        });
+        Vector3 empty = Enumerable.Range(0, Screen.width).Select(x => new Vector3(x, Screen.height / 2, 0)).First(p => !Physics.Raycast(Camera.main.ScreenPointToRay(p), out RaycastHit _));
+        // The pointer is still on the button, and a star may lie behind it; off the stars no route is drawn.
+        play.Do("move " + empty.x + " " + (Screen.height - empty.y));
+        play.Do("wait 0.6");
         Assert.Equal(0, RedLines());
         play.Do("move " + At(target));
         play.Do("wait 0.05");
@@ -66,8 +78,6 @@ public class FleetTests
         Assert.False(fleet.selected);
         float ordered = Time.time, cycle = Engine.rules.cycleTime;
         // A path turned off when another fleet is picked is drawn again when it is picked again.
-        Engine.LaunchShips(0, 5);
-        play.Do("wait 0.1");
         foreach (string pick in new[] { "2: 5", "1: 30", "2: 5" })
         {
             play.Click(pick, "Grid");
