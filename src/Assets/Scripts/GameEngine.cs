@@ -117,7 +117,7 @@ public class GameEngine : MonoBehaviour {
 					else {
 						newPlayers[i] = players[i];
 					}
-					networkView.RPC ("SetPlayerAtIndex", RPCMode.Others, new object[]{((PlayerScript)players[i]).networkView.viewID, players_shifted ? i - 1 : i});
+					networkView.RPC ("SetPlayerAtIndex", RPCMode.Others, new object[]{players[i].networkView.viewID, players_shifted ? i - 1 : i});
 				}
 			}
 			networkView.RPC ("UpdateAllPlayers", RPCMode.All, new object[]{});
@@ -128,8 +128,8 @@ public class GameEngine : MonoBehaviour {
 	private void AddPlayerServer(NetworkViewID id){
 		Debug.Log ("Adding a player");
 		Debug.Log (id.owner);
-		PlayerScript newPlayer = ((PlayerScript)(NetworkView.Find(id).GetComponent<PlayerScript>()));
-		Debug.Log ("New player owned by " + ((PlayerScript)newPlayer).networkView.owner);
+		PlayerScript newPlayer = NetworkView.Find(id).GetComponent<PlayerScript>();
+		Debug.Log ("New player owned by " + newPlayer.networkView.owner);
 		PlayerScript[] newPlayers = new PlayerScript[players.Length + 1];
 		networkView.RPC ("SetNumPlayers", RPCMode.Others, new object[]{newPlayers.Length});
 		for (int i = 0; i < newPlayers.Length; i++) {
@@ -141,7 +141,7 @@ public class GameEngine : MonoBehaviour {
 			else {
 				newPlayers[i] = players[i];
 			}
-			networkView.RPC ("SetPlayerAtIndex", RPCMode.Others, new object[]{((PlayerScript)newPlayers[i]).networkView.viewID, i});
+			networkView.RPC ("SetPlayerAtIndex", RPCMode.Others, new object[]{newPlayers[i].networkView.viewID, i});
 		}
 		networkView.RPC ("UpdateAllPlayers", RPCMode.All, new object[]{});
 		players = newPlayers;
@@ -163,7 +163,7 @@ public class GameEngine : MonoBehaviour {
 	
 	[RPC]
 	private void SetPlayerAtIndex(NetworkViewID id, int index){
-		PlayerScript setting = (PlayerScript)(NetworkView.Find (id).GetComponent <PlayerScript>());
+		PlayerScript setting = NetworkView.Find (id).GetComponent <PlayerScript>();
 		setting.playerNumber = index;
 		players [index] = setting;
 		Debug.Log ("There is now a player at index " + index + ".");
@@ -203,8 +203,7 @@ public class GameEngine : MonoBehaviour {
 		fleets[fleet].SetIndexN(destIndex, starIndex);
 	}
 	public void AddToPlanetProduction(int index, BuildingType building){
-		int buildingList = (int)building;
-		networkView.RPC ("NetProduction", RPCMode.All, new object[]{index, buildingList});
+		networkView.RPC ("NetProduction", RPCMode.All, new object[]{index, (int)building});
 	}
 	[RPC]
 	private void NetProduction(int index, int building){
