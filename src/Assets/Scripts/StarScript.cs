@@ -122,20 +122,20 @@ public void AddFleet(Fleet newFleet)
 
 public void RemoveFleet(Fleet removed)
 {
-    Fleet[] ffleetsAtStar = new Fleet[fleetsAtStar.Length];
+    Fleet[] newFleetsAtStar = new Fleet[fleetsAtStar.Length];
     int removedMarks = 0;
     for (int i = 0; i < fleetsAtStar.Length; i++)
     {
         if (fleetsAtStar[i] == removed) { removedMarks++; }
-        else { ffleetsAtStar[i - removedMarks] = fleetsAtStar[i]; }
+        else { newFleetsAtStar[i - removedMarks] = fleetsAtStar[i]; }
     }
-    fleetsAtStar = ffleetsAtStar;
-    ffleetsAtStar = new Fleet[fleetsAtStar.Length - removedMarks];
-    for (int i = 0; i < ffleetsAtStar.Length; i++)
+    fleetsAtStar = newFleetsAtStar;
+    newFleetsAtStar = new Fleet[fleetsAtStar.Length - removedMarks];
+    for (int i = 0; i < newFleetsAtStar.Length; i++)
     {
-        ffleetsAtStar[i] = fleetsAtStar[i];
+        newFleetsAtStar[i] = fleetsAtStar[i];
     }
-    fleetsAtStar = ffleetsAtStar;
+    fleetsAtStar = newFleetsAtStar;
 }
 
 public QueuedBuilding[] GetProductionQueue()
@@ -710,7 +710,7 @@ public ConnectionsInfo addConnections(StarField stars, int maxConnections, int s
     {
         if (!connections[i].GetValid())
         {
-            (stuffToConnectTo[potCount].GetComponent<StarScript>()).ReserveConnection(new Connection(transform));
+            stuffToConnectTo[potCount].GetComponent<StarScript>().ReserveConnection(new Connection(transform));
             connections[i] = new Connection(stuffToConnectTo[potCount++]);
         }
     }
@@ -839,7 +839,7 @@ public Transform [] LightUp (int depth, int totalDepth, bool on, Transform [] al
         }
     }
     Connection[] newConnect = new Connection[newConns.Length - numOfSkipped];
-    for(int repair = 0; repair < newConnect.Length; repair++) { newConnect[repair] = newConns[repair]; }
+    for(int i = 0; i < newConnect.Length; i++) { newConnect[i] = newConns[i]; }
     connectLines = new Line[newConnect.Length];
     for (int i = 0; i < connectLines.Length; i++)
     {
@@ -873,7 +873,7 @@ public Transform [] LightUp (int depth, int totalDepth, bool on, Transform [] al
         }
     }
     Transform [] retValue = new Transform[newConnect.Length];
-    for (int repair = 0; repair < retValue.Length; repair++) { retValue[repair] = newConnect[repair].GetTarget(); }
+    for (int i = 0; i < retValue.Length; i++) { retValue[i] = newConnect[i].GetTarget(); }
     return retValue;
 }
 
