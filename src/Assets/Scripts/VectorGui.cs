@@ -83,7 +83,7 @@ public class VectorGui: MonoBehaviour
 		{
 			float alpha = Mathf.Lerp(0, 1, TrackingLines[i].existTime);
 			Vector3 startLoc = WorldCam.WorldToViewportPoint(TrackingLines[i].start.position);
-			Vector3 startLocWorld = camera.ViewportToWorldPoint(new Vector3(startLoc.x,startLoc.y,startLoc.z));
+			Vector3 startLocWorld = camera.ViewportToWorldPoint(startLoc);
 			Vector3 endLoc = WorldCam.WorldToViewportPoint(TrackingLines[i].end.position);
 			Vector3 endLocWorld = camera.ViewportToWorldPoint(new Vector3(endLoc.x, endLoc.y, startLoc.z));
 
@@ -136,7 +136,7 @@ public class VectorGui: MonoBehaviour
 		{
 			float alpha = Mathf.Lerp(0, 1, trackingCircles[i].existTime);
 			Vector3 circLoc = WorldCam.WorldToViewportPoint(trackingCircles[i].location.position);
-			Vector3 circLocWorld = camera.ViewportToWorldPoint(new Vector3(circLoc.x,circLoc.y,circLoc.z));
+			Vector3 circLocWorld = camera.ViewportToWorldPoint(circLoc);
 
 			circles[i].transform.position = circLocWorld;
 			circles[i].renderer.material.color = new Color(trackingCircles[i].colour.r, trackingCircles[i].colour.g, trackingCircles[i].colour.b, trackingCircles[i].colour.a * alpha);
@@ -200,7 +200,7 @@ public class VectorGui: MonoBehaviour
 				alpha = Mathf.Lerp(0,1,trackingTris[i].existTime);
 				
 			Vector3 triLoc = WorldCam.WorldToViewportPoint(trackingTris[i].location.position);
-			Vector3 triLocWorld = camera.ViewportToWorldPoint(new Vector3(triLoc.x,triLoc.y,triLoc.z));
+			Vector3 triLocWorld = camera.ViewportToWorldPoint(triLoc);
 
 			tris[i].transform.position = triLocWorld;
 			tris[i].renderer.material.color = new Color(trackingTris[i].colour.r, trackingTris[i].colour.g, trackingTris[i].colour.b, trackingTris[i].colour.a * alpha);
@@ -290,13 +290,12 @@ public class VectorGui: MonoBehaviour
 				}
 			}
 			Vector3 loc = WorldCam.WorldToViewportPoint(box.location.position);
-			Vector3 locWorld = camera.ViewportToWorldPoint(new Vector3(loc.x, loc.y, loc.z));
+			Vector3 locWorld = camera.ViewportToWorldPoint(loc);
 
 			Vector3 line1End = Vector3.zero;
 			Vector3 line2End = Vector3.zero;
 
-		float newAngle = 00f;
-		newAngle = Mathf.Lerp(defaultAngle, 405f, (box.rotation - 5f) / 25f);
+		float newAngle = Mathf.Lerp(defaultAngle, 405f, (box.rotation - 5f) / 25f);
 
 		if (box.rotation >= 0f && box.rotation < 5f)
 		{
@@ -1161,7 +1160,7 @@ public class VectorGui: MonoBehaviour
 
 		GUI.enabled = true;
 		Rect boxRect = new Rect(viewPort.x, Screen.height - viewPort.y, currentWidth, currentHeight + 10);
-		GUI.BeginGroup(new Rect(viewPort.x, Screen.height - viewPort.y, currentWidth, currentHeight + 10));
+		GUI.BeginGroup(boxRect);
 		HelperClasses.UI.registeredRects["BoxRect"] = boxRect;
 		GUI.contentColor = new Color(1f, 1f , 1f, currentAlpha);
 		GUI.Box(new Rect(0,0,currentWidth, currentHeight), string.Empty);
@@ -1275,7 +1274,7 @@ public class VectorGui: MonoBehaviour
 		GUI.enabled = true;
 
 		Rect boxRect = new Rect(viewPort.x, Screen.height - viewPort.y, currentWidth, currentHeight + 10);
-		GUI.BeginGroup(new Rect(viewPort.x, Screen.height - viewPort.y, currentWidth, currentHeight + 10));
+		GUI.BeginGroup(boxRect);
 		HelperClasses.UI.registeredRects["BoxRect"] = boxRect;
 		GUI.contentColor = new Color(1f, 1f , 1f, currentAlpha);
 		GUI.Box(new Rect(0,0,currentWidth, currentHeight), string.Empty);
