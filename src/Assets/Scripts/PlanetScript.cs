@@ -91,26 +91,26 @@ public class PlanetScript : MonoBehaviour {
 	}
 	//function to calculate the texture appearance of a planet given it's class
 	public Texture2D SurfaceTexture(HelperClasses.PlanetClass classification){
-		Texture2D text = null;
+		Texture2D texture = null;
 
 		switch (classification){
 		case HelperClasses.PlanetClass.BARREN:
-			text = classTextures[0];
+			texture = classTextures[0];
 			break;
 		case HelperClasses.PlanetClass.DESERT:
-			text = classTextures[1];
+			texture = classTextures[1];
 			break;
 		case HelperClasses.PlanetClass.TERRESTRIAL:
-			text = classTextures[2];
+			texture = classTextures[2];
 			break;
 		case HelperClasses.PlanetClass.AQUATIC:
-			text = classTextures[3];
+			texture = classTextures[3];
 			break;
 		case HelperClasses.PlanetClass.JUNGLE:
-			text = classTextures[4];
+			texture = classTextures[4];
 			break;
 		}
-		return text;
+		return texture;
 	}
 	//this init function updates the appearance of the planet given its information
 	public void Init (HelperClasses.StarInfo thisStar){
@@ -182,14 +182,14 @@ public class PlanetScript : MonoBehaviour {
 			else{
 				TerraformStart(information.planetClass, true);
 			} 
-			planetTrail.SetColors(new Color(trailColour.r, trailColour.g, trailColour.b, trailColour.a), new Color(trailColour.r, trailColour.g, trailColour.b, 0.0f));
+			planetTrail.SetColors(trailColour, new Color(trailColour.r, trailColour.g, trailColour.b, 0.0f));
 		}
 		//if the planet is not terraforming (but is cross fading) then just update it accordingly
 		else{
 			if (crossFading == true){
 				TerraformStart(information.planetClass, false);
 				trailColour = LineColour (information.planetClass);
-				planetTrail.SetColors(new Color(trailColour.r, trailColour.g, trailColour.b, trailColour.a), new Color(trailColour.r, trailColour.g, trailColour.b, 0.0f));
+				planetTrail.SetColors(trailColour, new Color(trailColour.r, trailColour.g, trailColour.b, 0.0f));
 			}
 		}
 		

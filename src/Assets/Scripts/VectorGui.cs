@@ -1345,27 +1345,27 @@ public class VectorGui: MonoBehaviour
 
 	Texture2D BuildingTypeToTexture (BuildingType type)
 	{
-		Texture2D targetText = textures.battleIcon;
+		Texture2D targetTexture = textures.battleIcon;
 		switch (type)
 		{
 		case BuildingType.BATTERY:
-			targetText = textures.batteryTex;
+			targetTexture = textures.batteryTex;
 			break;
 		case BuildingType.GROWTH:
-			targetText = textures.growthTex;
+			targetTexture = textures.growthTex;
 			break;
 		case BuildingType.HIVE:
-			targetText = textures.hiveIcon;
+			targetTexture = textures.hiveIcon;
 			break;
 		case BuildingType.SPIRE:
-			targetText = textures.spireIcon;
+			targetTexture = textures.spireIcon;
 			break;
 		case BuildingType.TERRAFORMER:
-			targetText = textures.terraformIcon;
+			targetTexture = textures.terraformIcon;
 			break;
 	
 		}
-		return targetText;
+		return targetTexture;
 	}
 
 
