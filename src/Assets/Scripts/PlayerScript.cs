@@ -104,8 +104,8 @@ public class PlayerScript : MonoBehaviour {
 		gameStarted = true;
 	}
 	
-	public void SetClickable(bool setnum) {
-		StartCoroutine(WaitAndChange(setnum));
+	public void SetClickable(bool clickable) {
+		StartCoroutine(WaitAndChange(clickable));
 	}
 	
 	IEnumerator WaitAndChange(bool setval) {

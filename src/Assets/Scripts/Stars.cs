@@ -6,7 +6,7 @@ public class Stars : MonoBehaviour {
 	private StarRules rules;
 	private GameObject starParent;
 	public GameObject realStar;
-	private Transform[] fieldField;
+	private Transform[] starTransforms;
 	private StarField field; //singular stars in a field :D
 	public GameObject guiCamera; //so we can get our lines
 	private VectorGui lineControl;
@@ -32,7 +32,7 @@ public class Stars : MonoBehaviour {
 		//makes a ton of stars too far inside the sphere to be
 		//meaningful, but necessary to flesh out the GUI.
 		GameObject folder = new GameObject(fakeFieldName);
-		for (int ab = 0; ab < numInFakeField; ab++){
+		for (int i = 0; i < numInFakeField; i++){
 			Vector3 aPoint = (Random.insideUnitSphere*fakeFieldRadius);
 			Quaternion aQuat = Random.rotation;
 			GameObject aStar = Instantiate(fakeStar, aPoint, aQuat) as GameObject;
@@ -42,15 +42,15 @@ public class Stars : MonoBehaviour {
 
 	public StarField GenerateStarField () { //WE GOT STARS, THIS IS WHERE WE PUTCHA GOOD FRIENDS!!!
 		starParent = new GameObject(realFieldName);
-		fieldField = new Transform[rules.numInField];
+		starTransforms = new Transform[rules.numInField];
 		networkView.RPC("CreateNetField", RPCMode.Others, realFieldName, rules.numInField);
 		//start making star objects
-		for (int aa = 0; aa < rules.numInField; aa++) {
+		for (int i = 0; i < rules.numInField; i++) {
 			Vector3 aPoint = (Random.insideUnitSphere * rules.fieldRadius);
 			Quaternion aQuat = Random.rotation;
 			GameObject aStar = Instantiate(realStar, aPoint, aQuat) as GameObject;
 			aStar.transform.parent = starParent.transform;
-			fieldField[aa] = aStar.transform;
+			starTransforms[i] = aStar.transform;
 			//create a void connections. This will allow all stars to access connections from any other star
 			//server-side, which is preferable. The rules will tell them where to look.
 			Connection[] voidConnections = new Connection[rules.maxConnections];
@@ -60,17 +60,17 @@ public class Stars : MonoBehaviour {
 			aStar.GetComponent<StarScript>().SetRules(rules);
 			aStar.GetComponent<StarScript>().SetVoidConnections(voidConnections);
 			aStar.GetComponent<StarScript>().SetLineControl(lineControl);
-			networkView.RPC("CreateNetStar", RPCMode.Others, aStar.networkView.viewID, aPoint, aQuat, aa);
+			networkView.RPC("CreateNetStar", RPCMode.Others, aStar.networkView.viewID, aPoint, aQuat, i);
 			
 		}
-		field = new StarField(fieldField);
+		field = new StarField(starTransforms);
 		//have to do this after starfield is properly populated.
-		ConnectionsInfo[] allPlannedConnections = new ConnectionsInfo[fieldField.Length];
+		ConnectionsInfo[] allPlannedConnections = new ConnectionsInfo[starTransforms.Length];
 		
-		for (int d = 0; d < fieldField.Length; d++) {
+		for (int d = 0; d < starTransforms.Length; d++) {
 			string aStarName = nameGen.GetUnusedName();
 			//get connections for the star
-			allPlannedConnections[d] = fieldField[d].GetComponent<StarScript>().addConnections(
+			allPlannedConnections[d] = starTransforms[d].GetComponent<StarScript>().addConnections(
 				field, 
 				rules.maxConnections, 
 				d, //we waste some if we only get back rating when index was gonna be there anyway
@@ -78,7 +78,7 @@ public class Stars : MonoBehaviour {
 				aStarName);
 
 		}
-		for (int z = 0; z < fieldField.Length; z ++) {
+		for (int z = 0; z < starTransforms.Length; z ++) {
 			int[] indexArray = new int[allPlannedConnections[z].connections.Length];
 			networkView.RPC("PrepFaking", RPCMode.Others, indexArray.Length);
 			for (int e = 0; e < indexArray.Length; e++) {
@@ -103,19 +103,19 @@ public class Stars : MonoBehaviour {
 		if (fakeConnections == null || conIndex < 0 || conIndex >= fakeConnections.Length) {
 			return;
 		}
-		if (fieldField == null || starIndex < 0 || starIndex >= fieldField.Length) {
+		if (starTransforms == null || starIndex < 0 || starIndex >= starTransforms.Length) {
 			return;
 		}
-		fakeConnections [conIndex] = new Connection (fieldField [starIndex]);
+		fakeConnections [conIndex] = new Connection (starTransforms [starIndex]);
 	}
 
 	[RPC]
 	void FakeConnections (int index, float rating, int classification, string starName) {
-		if (fieldField == null || index < 0 || index >= fieldField.Length) {
+		if (starTransforms == null || index < 0 || index >= starTransforms.Length) {
 			return;
 		}
 		Debug.Log ("Making a fake set of connections for star number " + index);
-		fieldField [index].GetComponent<StarScript> ().FakeAddConnections (fakeConnections, rating, classification, index, starName);
+		starTransforms [index].GetComponent<StarScript> ().FakeAddConnections (fakeConnections, rating, classification, index, starName);
 	}
 
 	[RPC]
@@ -124,9 +124,9 @@ public class Stars : MonoBehaviour {
 			return;
 		}
 		starParent = new GameObject (name);
-		fieldField = new Transform[size];
+		starTransforms = new Transform[size];
 		Debug.Log ("Making transform field of size " + size);
-		field = new StarField (fieldField);
+		field = new StarField (starTransforms);
 	}
 
 	[RPC]
@@ -136,13 +136,13 @@ public class Stars : MonoBehaviour {
 		//rotation and the index.
 		//the index will auto-update because both the Connections script and the starField
 		//class use objects instead of value types.
-		if (fieldField == null || index < 0 || index >= fieldField.Length) {
+		if (starTransforms == null || index < 0 || index >= starTransforms.Length) {
 			return;
 		}
 		Debug.Log ("Creating star number " + index);
 		GameObject aStar = Instantiate (realStar, location, rotation) as GameObject;
 		aStar.transform.parent = starParent.transform;
-		fieldField [index] = aStar.transform;
+		starTransforms [index] = aStar.transform;
 		aStar.networkView.viewID = id;
 		aStar.GetComponent<StarScript> ().SetRules (rules);
 		aStar.GetComponent<StarScript> ().SetLineControl (lineControl);

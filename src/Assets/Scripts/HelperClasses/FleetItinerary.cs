@@ -32,12 +32,12 @@ namespace HelperClasses
 		}
 		public int[] GetIntArray()
 		{
-			int[] givemeadamnarray = new int[destinations.Length];
-			for (int i = 0; i < givemeadamnarray.Length; i ++)
+			int[] starIndices = new int[destinations.Length];
+			for (int i = 0; i < starIndices.Length; i ++)
 			{
-				givemeadamnarray[i] = destinations[i].GetComponent<StarScript>().GetIndex();
+				starIndices[i] = destinations[i].GetComponent<StarScript>().GetIndex();
 			}
-			return givemeadamnarray;
+			return starIndices;
 		}
 		public Transform GetNextDest()
 		{

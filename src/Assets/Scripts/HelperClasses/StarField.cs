@@ -105,17 +105,17 @@ namespace HelperClasses
 				Line[] result =  RecursiveTrace(current, connections[i], target, depth - 1);
 				if (result != null)
 				{
-					Line[] mince = new Line[result.Length + 1];
-					for (int j = 0; j < mince.Length; j ++)
+					Line[] route = new Line[result.Length + 1];
+					for (int j = 0; j < route.Length; j ++)
 					{
 						if (j == 0)
 						{
-							mince[j] = new Line(previous, current, Color.red, Color.red, 0.4f);
+							route[j] = new Line(previous, current, Color.red, Color.red, 0.4f);
 						}
 						else
-							mince[j] = result[j - 1];
+							route[j] = result[j - 1];
 					}
-					return mince;
+					return route;
 				}
 			}
 			return null;
@@ -166,17 +166,17 @@ namespace HelperClasses
 			}
 
 			Transform[] nClosest = new Transform[n];
-			int effectiveness = 0;
-			for (int i = 1; i < allStars.Length && effectiveness < n; i++)
+			int numFound = 0;
+			for (int i = 1; i < allStars.Length && numFound < n; i++)
 			{
 				if (!allStars[i].GetComponent<StarScript>().GetReserved() && distances[i] <= maxDist)
 				{
-					nClosest[effectiveness++] = allStars[i];
+					nClosest[numFound++] = allStars[i];
 				}
 			}
-			if (effectiveness != n)
+			if (numFound != n)
 			{
-				Transform[] correct = new Transform[effectiveness];
+				Transform[] correct = new Transform[numFound];
 				for (int i = 0; i < correct.Length; i++)
 				{
 					correct[i] = nClosest[i];
