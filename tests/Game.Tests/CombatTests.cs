@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using static Sights;
 
-// J17 combat at an enemy star and J18 the fight box: this process hosts, a second instance joins.
+// Combat at an enemy star and the fight box: this process hosts, a second instance joins.
 public class CombatTests
 {
     [Fact]
@@ -61,7 +61,7 @@ public class CombatTests
         Assert.Contains("Successfully defended planet at " + Star(1).GetName(), seen);
     }
 
-    // J22 at a fight: the leaver's star under attack goes neutral and the game goes on.
+    // A player leaving a fight: the leaver's star under attack goes neutral and the game goes on.
     [Fact]
     public void AStarLeftWhileUnderAttackGoesNeutral()
     {

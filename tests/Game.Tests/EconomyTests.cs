@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static Sights;
 
-// J8 game cycle, J13 build, J14 resources.
+// Game cycle, build, resources.
 public class EconomyTests
 {
     private static Play Focused()

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static Sights;
 
-// J21 victory and defeat, J23 faction reputation.
+// Victory and defeat, faction reputation.
 public class EndTests
 {
     [Fact]

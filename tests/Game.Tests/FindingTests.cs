@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Sights;
 
-// J9 select, J10 browse, J11 overview, J12 planet view, J20 notifications, J24 camera.
+// Select, browse, overview, planet view, notifications, camera.
 public class FindingTests
 {
     [Fact]

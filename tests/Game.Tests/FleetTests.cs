@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static Sights;
 
-// J15 launch, J16 orders, J17 capture of a neutral star, J19 land and merge, and the rules they rest on.
+// Launch, orders, capture of a neutral star, land and merge, and the rules they rest on.
 public class FleetTests
 {
     private static Fleet[] FleetsAt(int star) => Star(star).GetInfo().GetFleets();

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// J3 join, J5 ready and begin, J6 chat, J22 a player leaves: two instances on one machine.
+// Join, ready and begin, chat, a player leaves: two instances on one machine.
 public class NetworkTests
 {
     private static string LastScreen(string output)

@@ -5,7 +5,7 @@ using HelperClasses;
 using UnityEngine;
 using Xunit;
 
-// J1 main menu, J2 host a game, J4 player settings, J7 star field and homeworld.
+// Main menu, host a game, player settings, star field and homeworld.
 public class StartTests
 {
     [Fact]
