@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using static Sights;
 
-// Combat at an enemy star and the fight box: this process hosts, a second instance joins.
+// Combat at an enemy star, the fight box, and a taken star that keeps its fleet: this process hosts, a second instance joins.
 public class CombatTests
 {
     [Fact]
@@ -59,6 +59,28 @@ public class CombatTests
             m => System.Math.Abs(float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) + float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture) - 55f) < 0.01f);
         Assert.Contains("Planet at " + Star(1).GetName() + " is under attack!!", seen);
         Assert.Contains("Successfully defended planet at " + Star(1).GetName(), seen);
+    }
+
+    // A fleet that takes a star and lands there is gone in both games, so a later order reaches the same fleet in each.
+    [Fact]
+    public void AFleetThatLandsOnATakenStarLandsInBothGames()
+    {
+        using Play play = new Play();
+        // Every star can keep a small fleet, so the one that takes a neutral star lands.
+        Engine.rules.hiveUpkeep = 0f;
+        Task<string> client = play.BeginWithClient("wait 12");
+        Assert.True(play.Until(() => Star(0).GetInfo().hiveDudes >= 10));
+        Engine.LaunchShips(0, 5);
+        Engine.LaunchShips(0, 5);
+        play.Do("wait 0.1");
+        Fleet[] fleets = Star(0).GetInfo().GetFleets();
+        fleets[0].SetOrders(new FleetItinerary(new[] { Star(2).transform }));
+        Assert.True(play.Until(() => Star(2).GetInfo().hives == 1));
+        fleets[1].SetOrders(new FleetItinerary(new[] { Star(3).transform }));
+        play.Do("wait 1");
+        play.Dispose();
+        string[] counts = Regex.Matches(client.Result, @"^\d+$", RegexOptions.Multiline).Select(m => m.Value).ToArray();
+        Assert.Equal(new[] { "2", "1" }, counts);
     }
 
     // A player leaving a fight: the leaver's star under attack goes neutral and the game goes on.

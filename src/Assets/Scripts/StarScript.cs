@@ -428,7 +428,7 @@ private void ResolveCombats()
         {
             Debug.Log("Arrived at neutral planet");
             p.engine.Capture(GetIndex(), p.GetOwner().playerNumber);
-            if (Mathf.CeilToInt(p.GetStrength() / hiveMaxPop) * hiveUpkeep < income - upkeep) { p.LandHere(); }
+            if (Mathf.CeilToInt(p.GetStrength() / hiveMaxPop) * hiveUpkeep < income - upkeep) { p.engine.LandFleet(p); }
             break;
         }
         else
@@ -452,7 +452,7 @@ private void ResolveCombats()
                     GetIndex(), 
                     (starName + " lost to " + capturingPlayer.playerName));
                 p.engine.Capture(GetIndex(), p.GetOwner().playerNumber);
-                if (Mathf.CeilToInt(p.GetStrength() / hiveMaxPop) * hiveUpkeep < income - upkeep) { p.LandHere(); }
+                if (Mathf.CeilToInt(p.GetStrength() / hiveMaxPop) * hiveUpkeep < income - upkeep) { p.engine.LandFleet(p); }
                 break;
             }
         }
