@@ -53,8 +53,10 @@ public class CombatTests
         play.Dispose();
 
         string seen = client.Result;
-        // The joined game holds the fleets as merged: as many fleets when the orders come, and the merged one fights at 55.
-        Assert.All(Regex.Matches(seen, @"^\d+$", RegexOptions.Multiline), m => Assert.Equal("2", m.Value));
+        // The joined game holds the fleets as merged and landed: as many fleets as the host when the orders come, and the merged one fights at 55.
+        string hostLog = play.log.ToString();
+        string[] hostCounts = Regex.Matches(hostLog.Substring(hostLog.IndexOf("New Fleet")), @"^\d+$", RegexOptions.Multiline).Select(m => m.Value).ToArray();
+        Assert.Equal(hostCounts, Regex.Matches(seen, @"^\d+$", RegexOptions.Multiline).Select(m => m.Value));
         Assert.Contains(Regex.Matches(seen, @"Fleet Took (\S+) damage, now at strength (\S+)"),
             m => System.Math.Abs(float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) + float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture) - 55f) < 0.01f);
         Assert.Contains("Planet at " + Star(1).GetName() + " is under attack!!", seen);
