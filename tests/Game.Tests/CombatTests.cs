@@ -10,6 +10,9 @@ using static Sights;
 // Combat at an enemy star, the fight box, and a taken star that keeps its fleet: this process hosts, a second instance joins.
 public class CombatTests
 {
+    // The fleet counts a game prints when a fleet gets its orders.
+    private static string[] FleetCounts(string output) => Regex.Matches(output, @"^\d+$", RegexOptions.Multiline).Select(m => m.Value).ToArray();
+
     [Fact]
     public void AttackedStarsAreWarnedFoughtLostOrDefendedAndAFleetWithdraws()
     {
@@ -55,8 +58,7 @@ public class CombatTests
         string seen = client.Result;
         // The joined game holds the fleets as merged and landed: as many fleets as the host when the orders come, and the merged one fights at 55.
         string hostLog = play.log.ToString();
-        string[] hostCounts = Regex.Matches(hostLog.Substring(hostLog.IndexOf("New Fleet")), @"^\d+$", RegexOptions.Multiline).Select(m => m.Value).ToArray();
-        Assert.Equal(hostCounts, Regex.Matches(seen, @"^\d+$", RegexOptions.Multiline).Select(m => m.Value));
+        Assert.Equal(FleetCounts(hostLog.Substring(hostLog.IndexOf("New Fleet"))), FleetCounts(seen));
         Assert.Contains(Regex.Matches(seen, @"Fleet Took (\S+) damage, now at strength (\S+)"),
             m => System.Math.Abs(float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) + float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture) - 55f) < 0.01f);
         Assert.Contains("Planet at " + Star(1).GetName() + " is under attack!!", seen);
@@ -81,8 +83,7 @@ public class CombatTests
         fleets[1].SetOrders(new FleetItinerary(new[] { Star(3).transform }));
         play.Do("wait 1");
         play.Dispose();
-        string[] counts = Regex.Matches(client.Result, @"^\d+$", RegexOptions.Multiline).Select(m => m.Value).ToArray();
-        Assert.Equal(new[] { "2", "1" }, counts);
+        Assert.Equal(new[] { "2", "1" }, FleetCounts(client.Result));
     }
 
     // A player leaving a fight: the leaver's star under attack goes neutral and the game goes on.
